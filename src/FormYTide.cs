@@ -1,0 +1,633 @@
+namespace YTide
+{
+    using System;
+    using System.Collections;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.IO;
+    using System.Windows.Forms;
+    using System.Text.RegularExpressions;
+
+    public class FormYTide : Form
+    {
+        private ListBox listBoxYear;
+        private Label labelStartDate;
+        private MonthCalendar monthCalendarStart;
+        private MonthCalendar monthCalendarEnd;
+        private Label labelEndDate;
+        private Button buttonPredict;
+        private MainMenu mainMenu1;
+        private MenuItem menuItem1;
+        private MenuItem menuItemYTideQuit;
+        private TextBox textBoxOutput;
+        private bool dataFileFound;
+        private int numCons;
+        private int startingYear;
+        private int numEqYears;
+        private int numNodeYears;
+        private int numYears;
+        private ArrayList harmonicName;
+        private ArrayList harmonicSpeed;
+        private ArrayList eqArgs;
+        private ArrayList nodeFacts;
+        private float yaquinaDatum;
+        private ArrayList yaquinaHarmOffset;
+        private ArrayList yaquinaHarmScale;
+        private ArrayList yearlyDaylightStart;
+        private ArrayList yearlyDaylightEnd;
+        private Label labelYears;
+        private Button buttonClear;
+        private CheckBox checkBoxDisplayHeaders;
+        private Button buttonWrite;
+        private SaveFileDialog saveFileDialog1;
+        private GroupBox groupBoxWriteOptions;
+        private RadioButton radioButtonCSV;
+        private RadioButton radioButtonTSV;
+        private Container components = null;
+
+        public FormYTide()
+        {
+            this.InitializeComponent();
+            if (!File.Exists("harmonics.txt"))
+            {
+                MessageBox.Show(this,"Data file could not be found.  Please be sure the file \"harmonics.txt\" exists within the same directory as this program.");
+                this.dataFileFound = false;
+                this.textBoxOutput.Text = "No Data File Found.  Place the harmonics.txt file in the same directory as this program, and then restart the program.";
+            }
+            else
+            {
+                this.dataFileFound = true;
+                this.LoadHarmonics("harmonics.txt");
+                // Predictions are bounded by the shorter of the equilibrium and node-factor
+                // tables, since both are indexed by year.
+                this.numYears = this.numEqYears;
+                if (this.numNodeYears < this.numEqYears)
+                    this.numYears = this.numNodeYears;
+                if (this.startingYear > this.monthCalendarStart.MinDate.Year)
+                {
+                    this.monthCalendarStart.MinDate = new DateTime(this.startingYear, 1, 1);
+                    this.monthCalendarEnd.MinDate = new DateTime(this.startingYear, 1, 1);
+                }
+                // The start calendar may pick up to Dec 31 of the last covered year. The end
+                // calendar may go to Jan 1 of the following year, so a range can finish at the end
+                // of the final day.
+                if ((this.startingYear + this.numYears) <= this.monthCalendarStart.MaxDate.Year)
+                {
+                    this.monthCalendarStart.MaxDate = new DateTime((this.startingYear + this.numYears) - 1, 12, 0x1f);
+                    this.monthCalendarEnd.MaxDate = new DateTime(this.startingYear + this.numYears, 1, 1);
+                }
+                // Years are listed newest first, within the calendar bounds just set.
+                for (int i = this.monthCalendarStart.MaxDate.Year; i >= this.monthCalendarStart.MinDate.Year; i--)
+                    this.listBoxYear.Items.Add(i.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Reads the file as a state machine keyed by the section name in str2, in this order:
+        /// constituent count, names and speeds, starting year, equilibrium-year count, equilibrium
+        /// args, node-year count, node factors, station constants. Lines starting with '#' are
+        /// skipped, and an empty line throws because str[0] is read.
+        /// </summary>
+        private void LoadHarmonics(string fileName)
+        {
+            StreamReader reader = new StreamReader(fileName);
+            string str = "";
+            string str2 = "";
+            int num = 0;
+            int num2 = 0;
+            while ((str = reader.ReadLine()) != null)
+            {
+                // Comment lines are skipped only at the top of each state; lines read directly
+                // inside a case are not checked for '#'.
+                if (str[0] != '#') //process lines only if they aren't comments
+                {
+                    #region //begin harmonics load
+                    string[] words;
+                    Regex line;
+                    string[] wordline;
+                    Regex regex3;
+                    string[] strArray5;
+                    ArrayList list;
+                    Regex regex4;
+                    string[] strArray6;
+                    ArrayList list2;
+                    string[] strArray8;
+                    Regex regex6;
+                    string[] strArray9;
+                    switch (str2)
+                    {
+                        case "":
+                        {
+                            words = str.Split(new char[] { ' ' });
+                            this.numCons = Convert.ToInt32(words[0]);
+                            str2 = "constituent speeds";
+                            this.harmonicName = new ArrayList(this.numCons);
+                            this.harmonicSpeed = new ArrayList(this.numCons);
+                            continue;
+                        }
+                        case "constituent speeds":
+                        {
+                            line = new Regex("[\\s]+");
+                            wordline = line.Split(str);
+                            this.harmonicName.Add(wordline[0]);
+                            this.harmonicSpeed.Add(Convert.ToSingle(wordline[1]));
+                            if (num < (this.numCons - 1))
+                            {
+                                num++;
+                                continue;
+                            }
+                            num = 0;
+                            str2 = "starting year";
+                            continue;
+                        }
+                        case "starting year":
+                        {
+                            this.startingYear = Convert.ToInt32(str);
+                            str2 = "equilibrium years";
+                            continue;
+                        }
+                        case "equilibrium years":
+                        {
+                            this.numEqYears = Convert.ToInt32(str);
+                            str2 = "equilibrium args";
+                            this.eqArgs = new ArrayList(this.numCons);
+                            continue;
+                        }
+                        case "equilibrium args":
+                        {
+                            if (num < this.numCons)
+                            {
+                                list = new ArrayList(this.numEqYears);
+                                this.eqArgs.Add(list);
+                                // num2 == 0 marks the start of a constituent's block. The current
+                                // line, the one that triggered this case, is skipped and values
+                                // start on the next line. A block may span several lines and is
+                                // read until numEqYears values are collected, with empty split
+                                // pieces from leading or trailing spaces ignored.
+                                if (num2 == 0)
+                                    str = reader.ReadLine();
+                                while (num2 < this.numEqYears)
+                                {
+                                    regex4 = new Regex("[\\s]+");
+                                    strArray6 = regex4.Split(str);
+                                    foreach (string str3 in strArray6)
+                                    {
+                                        if (str3 != "")
+                                        {
+                                            ((ArrayList)this.eqArgs[num]).Add(Convert.ToSingle(str3));
+                                            num2++;
+                                        }
+                                    }
+                                    if (num2 < this.numEqYears)
+                                        str = reader.ReadLine();
+                                }
+                                num2 = 0;
+                                num++;
+                            }
+                            if (num < this.numCons)
+                                continue;
+                            // After the last constituent's values, one more line is consumed
+                            // before the node-years count is read.
+                            str = reader.ReadLine();
+                            str2 = "node years";
+                            num = num2 = 0;
+                            continue;
+                        }
+                        case "node years":
+                        {
+                            this.numNodeYears = Convert.ToInt32(str);
+                            str2 = "node factors";
+                            this.nodeFacts = new ArrayList(this.numCons);
+                            continue;
+                        }
+                        case "node factors":
+                        {
+                            if (num < this.numCons)
+                            {
+                                list2 = new ArrayList(this.numNodeYears);
+                                this.nodeFacts.Add(list2);
+                                if (num2 == 0)
+                                    str = reader.ReadLine();
+                                while (num2 < this.numNodeYears)
+                                {
+                                    regex3 = new Regex("[\\s]+");
+                                    strArray5 = regex3.Split(str);
+                                    foreach (string str4 in strArray5)
+                                    {
+                                        if (str4 != "")
+                                        {
+                                            ((ArrayList)this.nodeFacts[num]).Add(Convert.ToSingle(str4));
+                                            num2++;
+                                        }
+                                    }
+                                    if (num2 < this.numNodeYears)
+                                        str = reader.ReadLine();
+                                }
+                                num2 = 0;
+                                num++;
+                            }
+                            if (num < this.numCons)
+                                continue;
+                            // After the last constituent's node factors, one more line is consumed
+                            // before the station section.
+                            str = reader.ReadLine();
+                            str2 = "harmonic constants";
+                            num = num2 = 0;
+                            continue;
+                        }
+                        case "harmonic constants":
+                        {
+                            this.yaquinaHarmScale = new ArrayList(this.numCons);
+                            this.yaquinaHarmOffset = new ArrayList(this.numCons);
+                            // Scans for the one station name shown. If it is absent, ReadLine
+                            // returns null and this loop never ends.
+                            while (str != "Southbeach, Yaquina Bay and River, Oregon")
+                            {
+                                str = reader.ReadLine();
+                            }
+                            // The datum is on the second line after the station name. Each of the
+                            // following numCons lines gives the amplitude (field 1) and phase
+                            // offset (field 2) in constituent order.
+                            str = reader.ReadLine();
+                            str = reader.ReadLine();
+                            strArray8 = str.Split();
+                            this.yaquinaDatum = Convert.ToSingle(strArray8[0]);
+                            str = reader.ReadLine();
+                            for (num = 0; num < this.numCons; num++)
+                            {
+                                regex6 = new Regex("[\\s]+");
+                                strArray9 = regex6.Split(str);
+                                this.yaquinaHarmScale.Add(Convert.ToSingle(strArray9[1]));
+                                this.yaquinaHarmOffset.Add(Convert.ToSingle(strArray9[2]));
+                                str = reader.ReadLine();
+                            }
+                            str2 = "end";
+                            continue;
+                        }
+                        default:
+                        {
+                            continue;
+                        }
+                    }
+                    #endregion
+                }
+            }
+            reader.Close();
+        }
+
+        /// <summary>
+        /// Converts Pacific local time to UT by adding 7 hours in daylight time and 8 otherwise.
+        /// Daylight time runs from the first Sunday of April after 02:00 through the last Sunday of
+        /// October at 02:00.
+        /// </summary>
+        private DateTime ToUT(DateTime t)
+        {
+            DateTime time;
+            DateTime time2 = this.FindFirstSun(t.Year);
+            DateTime time3 = this.FindLastSun(t.Year);
+            if ((time2 < t) && (t <= time3))
+                time = t.AddHours(7.0);
+            else
+                time = t.AddHours(8.0);
+            return time;
+        }
+
+        /// <summary>
+        /// Converts UT back to Pacific local time. The switch instants are shifted by +8 h so they
+        /// are compared on the UT clock; inside [start, end) the offset is −7 h, otherwise −8 h.
+        /// </summary>
+        private DateTime ToPT(DateTime t)
+        {
+            DateTime time;
+            DateTime time2 = this.FindFirstSun(t.Year).AddHours(8.0);
+            DateTime time3 = this.FindLastSun(t.Year).AddHours(8.0);
+            if ((time2 <= t) && (t < time3))
+                time = t.AddHours(-7.0);
+            else
+                time = t.AddHours(-8.0);
+            return time;
+        }
+
+        private DateTime FindFirstSun(int year)
+        {
+            DateTime time = new DateTime(year, 4, 1);
+            // The time is set to 02:00, the changeover hour, and then stepped forward day by day
+            // to the first Sunday on or after April 1.
+            for (time = time.AddHours((double)(2 - time.Hour)); time.DayOfWeek != DayOfWeek.Sunday; time = time.AddDays(1.0))
+            {
+            }
+            return time;
+        }
+
+        private DateTime FindLastSun(int year)
+        {
+            DateTime time = new DateTime(year, 10, 0x1f);
+            // The time is set to 02:00 and then stepped back day by day from October 31 to the
+            // last Sunday on or before it.
+            for (time = time.AddHours((double)(2 - time.Hour)); time.DayOfWeek != DayOfWeek.Sunday; time = time.AddDays(-1.0))
+            {
+            }
+            return time;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+
+        private void InitializeComponent()
+        {
+            this.listBoxYear = new System.Windows.Forms.ListBox();
+            this.textBoxOutput = new System.Windows.Forms.TextBox();
+            this.labelStartDate = new System.Windows.Forms.Label();
+            this.monthCalendarStart = new System.Windows.Forms.MonthCalendar();
+            this.monthCalendarEnd = new System.Windows.Forms.MonthCalendar();
+            this.labelEndDate = new System.Windows.Forms.Label();
+            this.buttonPredict = new System.Windows.Forms.Button();
+            this.mainMenu1 = new System.Windows.Forms.MainMenu();
+            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.menuItemYTideQuit = new System.Windows.Forms.MenuItem();
+            this.labelYears = new System.Windows.Forms.Label();
+            this.buttonClear = new System.Windows.Forms.Button();
+            this.checkBoxDisplayHeaders = new System.Windows.Forms.CheckBox();
+            this.buttonWrite = new System.Windows.Forms.Button();
+            this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+            this.groupBoxWriteOptions = new System.Windows.Forms.GroupBox();
+            this.radioButtonCSV = new System.Windows.Forms.RadioButton();
+            this.radioButtonTSV = new System.Windows.Forms.RadioButton();
+            this.groupBoxWriteOptions.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // listBoxYear
+            // 
+            this.listBoxYear.Location = new System.Drawing.Point(8, 56);
+            this.listBoxYear.Name = "listBoxYear";
+            this.listBoxYear.Size = new System.Drawing.Size(88, 563);
+            this.listBoxYear.TabIndex = 0;
+            this.listBoxYear.SelectedIndexChanged += new System.EventHandler(this.listBoxYear_SelectedIndexChanged);
+            // 
+            // textBoxOutput
+            // 
+            this.textBoxOutput.AcceptsReturn = true;
+            this.textBoxOutput.AcceptsTab = true;
+            this.textBoxOutput.AutoSize = false;
+            this.textBoxOutput.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.textBoxOutput.Location = new System.Drawing.Point(320, 8);
+            this.textBoxOutput.Multiline = true;
+            this.textBoxOutput.Name = "textBoxOutput";
+            this.textBoxOutput.ReadOnly = true;
+            this.textBoxOutput.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.textBoxOutput.Size = new System.Drawing.Size(648, 608);
+            this.textBoxOutput.TabIndex = 1;
+            this.textBoxOutput.Text = "";
+            // 
+            // labelStartDate
+            // 
+            this.labelStartDate.Location = new System.Drawing.Point(112, 8);
+            this.labelStartDate.Name = "labelStartDate";
+            this.labelStartDate.Size = new System.Drawing.Size(72, 16);
+            this.labelStartDate.TabIndex = 3;
+            this.labelStartDate.Text = "Start Date:";
+            // 
+            // monthCalendarStart
+            // 
+            this.monthCalendarStart.Location = new System.Drawing.Point(112, 24);
+            this.monthCalendarStart.MaxDate = new System.DateTime(9999, 12, 31, 0, 0, 0, 0);
+            this.monthCalendarStart.MaxSelectionCount = 1;
+            this.monthCalendarStart.Name = "monthCalendarStart";
+            this.monthCalendarStart.ShowTodayCircle = false;
+            this.monthCalendarStart.TabIndex = 4;
+            // 
+            // monthCalendarEnd
+            // 
+            this.monthCalendarEnd.Location = new System.Drawing.Point(112, 248);
+            this.monthCalendarEnd.MaxDate = new System.DateTime(9999, 12, 31, 0, 0, 0, 0);
+            this.monthCalendarEnd.MaxSelectionCount = 1;
+            this.monthCalendarEnd.Name = "monthCalendarEnd";
+            this.monthCalendarEnd.ShowTodayCircle = false;
+            this.monthCalendarEnd.TabIndex = 5;
+            // 
+            // labelEndDate
+            // 
+            this.labelEndDate.Location = new System.Drawing.Point(112, 232);
+            this.labelEndDate.Name = "labelEndDate";
+            this.labelEndDate.Size = new System.Drawing.Size(88, 16);
+            this.labelEndDate.TabIndex = 6;
+            this.labelEndDate.Text = "End Date:";
+            // 
+            // buttonPredict
+            // 
+            this.buttonPredict.Location = new System.Drawing.Point(112, 424);
+            this.buttonPredict.Name = "buttonPredict";
+            this.buttonPredict.Size = new System.Drawing.Size(176, 24);
+            this.buttonPredict.TabIndex = 7;
+            this.buttonPredict.Text = "Generate Predictions";
+            this.buttonPredict.Click += new System.EventHandler(this.buttonPredict_Click);
+            // 
+            // mainMenu1
+            // 
+            this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[]
+                {
+                    this.menuItem1
+                });
+            // 
+            // menuItem1
+            // 
+            this.menuItem1.Index = 0;
+            this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[]
+                {
+                    this.menuItemYTideQuit
+                });
+            this.menuItem1.Text = "YTide";
+            // 
+            // menuItemYTideQuit
+            // 
+            this.menuItemYTideQuit.Index = 0;
+            this.menuItemYTideQuit.Shortcut = System.Windows.Forms.Shortcut.CtrlQ;
+            this.menuItemYTideQuit.Text = "Quit";
+            this.menuItemYTideQuit.Click += new System.EventHandler(this.menuItemYTideQuit_Click);
+            // 
+            // labelYears
+            // 
+            this.labelYears.Location = new System.Drawing.Point(8, 8);
+            this.labelYears.Name = "labelYears";
+            this.labelYears.Size = new System.Drawing.Size(88, 40);
+            this.labelYears.TabIndex = 8;
+            this.labelYears.Text = "Years for which we can make predictions:";
+            // 
+            // buttonClear
+            // 
+            this.buttonClear.Location = new System.Drawing.Point(112, 456);
+            this.buttonClear.Name = "buttonClear";
+            this.buttonClear.Size = new System.Drawing.Size(176, 24);
+            this.buttonClear.TabIndex = 9;
+            this.buttonClear.Text = "Clear TextBox";
+            this.buttonClear.Click += new System.EventHandler(this.buttonClear_Click);
+            // 
+            // checkBoxDisplayHeaders
+            // 
+            this.checkBoxDisplayHeaders.Location = new System.Drawing.Point(120, 488);
+            this.checkBoxDisplayHeaders.Name = "checkBoxDisplayHeaders";
+            this.checkBoxDisplayHeaders.Size = new System.Drawing.Size(160, 24);
+            this.checkBoxDisplayHeaders.TabIndex = 10;
+            this.checkBoxDisplayHeaders.Text = "Display Column Headers";
+            // 
+            // buttonWrite
+            // 
+            this.buttonWrite.Location = new System.Drawing.Point(0, 72);
+            this.buttonWrite.Name = "buttonWrite";
+            this.buttonWrite.Size = new System.Drawing.Size(184, 24);
+            this.buttonWrite.TabIndex = 11;
+            this.buttonWrite.Text = "Write to File";
+            this.buttonWrite.Click += new System.EventHandler(this.buttonWrite_Click);
+            // 
+            // saveFileDialog1
+            // 
+            this.saveFileDialog1.DefaultExt = "txt";
+            this.saveFileDialog1.Title = "Save File";
+            // 
+            // groupBoxWriteOptions
+            // 
+            this.groupBoxWriteOptions.Controls.Add(this.radioButtonTSV);
+            this.groupBoxWriteOptions.Controls.Add(this.radioButtonCSV);
+            this.groupBoxWriteOptions.Controls.Add(this.buttonWrite);
+            this.groupBoxWriteOptions.Location = new System.Drawing.Point(112, 520);
+            this.groupBoxWriteOptions.Name = "groupBoxWriteOptions";
+            this.groupBoxWriteOptions.Size = new System.Drawing.Size(184, 96);
+            this.groupBoxWriteOptions.TabIndex = 12;
+            this.groupBoxWriteOptions.TabStop = false;
+            this.groupBoxWriteOptions.Text = "Write Options";
+            // 
+            // radioButtonCSV
+            // 
+            this.radioButtonCSV.Checked = true;
+            this.radioButtonCSV.Location = new System.Drawing.Point(8, 16);
+            this.radioButtonCSV.Name = "radioButtonCSV";
+            this.radioButtonCSV.Size = new System.Drawing.Size(160, 24);
+            this.radioButtonCSV.TabIndex = 12;
+            this.radioButtonCSV.TabStop = true;
+            this.radioButtonCSV.Text = "Comma Separated Values";
+            // 
+            // radioButtonTSV
+            // 
+            this.radioButtonTSV.Location = new System.Drawing.Point(8, 40);
+            this.radioButtonTSV.Name = "radioButtonTSV";
+            this.radioButtonTSV.Size = new System.Drawing.Size(160, 24);
+            this.radioButtonTSV.TabIndex = 13;
+            this.radioButtonTSV.Text = "Tab Separated Values";
+            // 
+            // FormYTide
+            // 
+            this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+            this.ClientSize = new System.Drawing.Size(970, 621);
+            this.Controls.Add(this.groupBoxWriteOptions);
+            this.Controls.Add(this.checkBoxDisplayHeaders);
+            this.Controls.Add(this.buttonClear);
+            this.Controls.Add(this.labelYears);
+            this.Controls.Add(this.buttonPredict);
+            this.Controls.Add(this.labelEndDate);
+            this.Controls.Add(this.monthCalendarEnd);
+            this.Controls.Add(this.monthCalendarStart);
+            this.Controls.Add(this.labelStartDate);
+            this.Controls.Add(this.textBoxOutput);
+            this.Controls.Add(this.listBoxYear);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.Menu = this.mainMenu1;
+            this.Name = "FormYTide";
+            this.Text = "YTide";
+            this.groupBoxWriteOptions.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+
+
+        [STAThread]
+        private static void Main()
+        {
+            Application.Run(new FormYTide());
+        }
+
+        private void menuItemYTideQuit_Click(object sender, EventArgs e)
+        {
+            this.Dispose();
+        }
+
+        private void buttonPredict_Click(object sender, EventArgs e)
+        {
+            if (this.dataFileFound)
+            {
+                DateTime time = this.ToUT(this.monthCalendarStart.SelectionStart);
+                DateTime time2 = this.ToUT(this.monthCalendarEnd.SelectionStart);
+                // This is an index into the per-year lists of eqArgs and nodeFacts, counted from
+                // the file's starting year. It is computed from the UT start, so a start late on
+                // Dec 31 local time already uses the next year's column.
+                int index = time.Year - this.startingYear;
+                if (this.checkBoxDisplayHeaders.Checked)
+                    this.textBoxOutput.Text = this.textBoxOutput.Text + "Date\tHour\tTide Height\r\n";
+                DateTime time3 = time;
+                while (time3 <= time2)
+                {
+                    float yaquinaDatum = this.yaquinaDatum;
+                    // Hours since 00:00 UT on January 1 of the current year, so the phase restarts
+                    // each New Year. For example, Feb 1 at 05:00 gives (32−1)×24+5 = 749.
+                    int num2 = ((time3.DayOfYear - 1) * 24) + time3.Hour;
+                    for (int i = 0; i < this.numCons; i++)
+                    {
+                        // Height = datum + sum over constituents of scale × node factor ×
+                        // cos(speed × hours + equilibrium arg − offset), with angles in degrees
+                        // converted to radians by 2π/360. Node factor and equilibrium arg are both
+                        // taken for the start year only, even when the range runs into the next
+                        // year.
+                        yaquinaDatum += ((float)this.yaquinaHarmScale[i]) * ((float)((ArrayList)this.nodeFacts[i])[index]) * ((float)Math.Cos((6.2831853071795862 * ((((float)this.harmonicSpeed[i]) * num2) + (((float)((ArrayList)this.eqArgs[i])[index]) - ((float)this.yaquinaHarmOffset[i])))) / 360.0));
+                    }
+                    // Each row is local date, local hour and height, separated by tabs. The CSV
+                    // writer depends on tabs being the only separators.
+                    this.textBoxOutput.Text = this.textBoxOutput.Text + this.ToPT(time3).ToShortDateString() + "\t" + this.ToPT(time3).Hour + "\t" + yaquinaDatum + "\r\n";
+                    time3 = time3.AddHours(1.0);
+                }
+            }
+        }
+
+
+
+        private void buttonClear_Click(object sender, EventArgs e)
+        {
+            if (this.dataFileFound)
+                this.textBoxOutput.Text = "";
+        }
+
+        private void buttonWrite_Click(object sender, EventArgs e)
+        {
+            if (this.dataFileFound && (this.saveFileDialog1.ShowDialog() != DialogResult.Cancel))
+            {
+                FileStream stream = new FileStream(this.saveFileDialog1.FileName, FileMode.Create, FileAccess.ReadWrite);
+                StreamWriter writer = new StreamWriter(stream);
+                if (this.radioButtonCSV.Checked)
+                {
+                    // Converts to CSV by swapping every tab for a comma, so any tab in the text
+                    // becomes a comma.
+                    writer.Write(this.textBoxOutput.Text.Replace("\t", ","));
+                }
+                else
+                {
+                    writer.Write(this.textBoxOutput.Text);
+                }
+                writer.Close();
+            }
+        }
+
+        private void listBoxYear_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            int num = Convert.ToInt32(this.listBoxYear.SelectedItem);
+            // Keeps month and day when the year changes, clamping the day. For example, Feb 29
+            // becomes Feb 28 in a non-leap year.
+            this.monthCalendarStart.SelectionStart = new DateTime(num, this.monthCalendarStart.SelectionStart.Month, Math.Min(this.monthCalendarStart.SelectionStart.Day, DateTime.DaysInMonth(num, this.monthCalendarStart.SelectionStart.Month)));
+            this.monthCalendarEnd.SelectionStart = new DateTime(num, this.monthCalendarEnd.SelectionStart.Month, Math.Min(this.monthCalendarEnd.SelectionStart.Day, DateTime.DaysInMonth(num, this.monthCalendarEnd.SelectionStart.Month)));
+        }
+    }
+}
