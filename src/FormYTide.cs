@@ -293,14 +293,15 @@ namespace YTide
         }
 
         /// <summary>
-        /// Converts UT back to Pacific local time. The switch instants are shifted by +8 h so they
-        /// are compared on the UT clock; inside [start, end) the offset is −7 h, otherwise −8 h.
+        /// Converts UT back to Pacific local time. The switch instants are shifted to the UT clock,
+        /// the start (02:00 standard time) by +8 h and the end (02:00 daylight time) by +7 h;
+        /// inside [start, end) the offset is −7 h, otherwise −8 h.
         /// </summary>
         private DateTime ToPT(DateTime t)
         {
             DateTime time;
             DateTime time2 = this.FindFirstSun(t.Year).AddHours(8.0);
-            DateTime time3 = this.FindLastSun(t.Year).AddHours(8.0);
+            DateTime time3 = this.FindLastSun(t.Year).AddHours(7.0);
             if ((time2 <= t) && (t < time3))
                 time = t.AddHours(-7.0);
             else
