@@ -574,9 +574,9 @@ namespace YTide
                 while (time3 <= time2)
                 {
                     float yaquinaDatum = this.yaquinaDatum;
-                    // Hours since 00:00 UT on January 1 of the current year, so the phase restarts
-                    // each New Year. For example, Feb 1 at 05:00 gives (32−1)×24+5 = 749.
-                    int num2 = ((time3.DayOfYear - 1) * 24) + time3.Hour;
+                    // Hours since 00:00 UT on January 1 of the start year, so the phase runs on
+                    // across New Year. For example, Feb 1 at 05:00 gives (32−1)×24+5 = 749.
+                    int num2 = (int)(time3 - new DateTime(time.Year, 1, 1)).TotalHours;
                     for (int i = 0; i < this.numCons; i++)
                     {
                         // Height = datum + sum over constituents of scale × node factor ×
