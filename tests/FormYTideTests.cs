@@ -21,16 +21,14 @@ namespace YTide.Tests
 
         public void Dispose()
         {
-            Environment.CurrentDirectory = Here;
             if (this.form != null)
                 this.form.Dispose();
         }
 
-        private FormYTide Open()
+        private void Open()
         {
             this.form = new FormYTide();
             this.form.Show();
-            return this.form;
         }
 
         private T Find<T>(string name) where T : Control
