@@ -277,8 +277,8 @@ namespace YTide
 
         /// <summary>
         /// Converts Pacific local time to UT by adding 7 hours in daylight time and 8 otherwise.
-        /// Daylight time runs from the first Sunday of April after 02:00 through the last Sunday of
-        /// October at 02:00.
+        /// Daylight time runs from the second Sunday of March after 02:00 through the first Sunday
+        /// of November at 02:00 (before 2007, the first Sunday of April and the last of October).
         /// </summary>
         private DateTime ToUT(DateTime t)
         {
@@ -311,9 +311,9 @@ namespace YTide
 
         private DateTime FindFirstSun(int year)
         {
-            DateTime time = new DateTime(year, 4, 1);
+            DateTime time = (year < 2007) ? new DateTime(year, 4, 1) : new DateTime(year, 3, 8);
             // The time is set to 02:00, the changeover hour, and then stepped forward day by day
-            // to the first Sunday on or after April 1.
+            // to the first Sunday on or after March 8 (April 1 before 2007).
             for (time = time.AddHours((double)(2 - time.Hour)); time.DayOfWeek != DayOfWeek.Sunday; time = time.AddDays(1.0))
             {
             }
@@ -322,9 +322,9 @@ namespace YTide
 
         private DateTime FindLastSun(int year)
         {
-            DateTime time = new DateTime(year, 10, 0x1f);
-            // The time is set to 02:00 and then stepped back day by day from October 31 to the
-            // last Sunday on or before it.
+            DateTime time = (year < 2007) ? new DateTime(year, 10, 0x1f) : new DateTime(year, 11, 7);
+            // The time is set to 02:00 and then stepped back day by day from November 7 (October 31
+            // before 2007) to the last Sunday on or before it.
             for (time = time.AddHours((double)(2 - time.Hour)); time.DayOfWeek != DayOfWeek.Sunday; time = time.AddDays(-1.0))
             {
             }

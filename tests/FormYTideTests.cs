@@ -140,11 +140,11 @@ namespace YTide.Tests
         }
 
         [Fact]
-        public void DaylightTimeSkipsTwoInAprilAndRepeatsOneInOctober()
+        public void DaylightTimeSkipsTwoInMarchAndRepeatsOneInNovember()
         {
             this.Open();
-            Assert.Equal(new[] { 0, 1, 3, 4 }, Hours(this.Predict(new DateTime(2024, 4, 7), new DateTime(2024, 4, 8)), 4));
-            Assert.Equal(new[] { 0, 1, 1, 2, 3 }, Hours(this.Predict(new DateTime(2024, 10, 27), new DateTime(2024, 10, 28)), 5));
+            Assert.Equal(new[] { 0, 1, 3, 4 }, Hours(this.Predict(new DateTime(2024, 3, 10), new DateTime(2024, 3, 11)), 4));
+            Assert.Equal(new[] { 0, 1, 1, 2, 3 }, Hours(this.Predict(new DateTime(2024, 11, 3), new DateTime(2024, 11, 4)), 5));
         }
 
         [Fact]
