@@ -564,26 +564,24 @@ namespace YTide
             {
                 DateTime time = this.ToUT(this.monthCalendarStart.SelectionStart);
                 DateTime time2 = this.ToUT(this.monthCalendarEnd.SelectionStart);
-                // This is an index into the per-year lists of eqArgs and nodeFacts, counted from
-                // the file's starting year. It is computed from the UT start, so a start late on
-                // Dec 31 local time already uses the next year's column.
-                int index = time.Year - this.startingYear;
                 if (this.checkBoxDisplayHeaders.Checked)
                     this.textBoxOutput.Text = this.textBoxOutput.Text + "Date\tHour\tTide Height\r\n";
                 DateTime time3 = time;
                 while (time3 <= time2)
                 {
                     float yaquinaDatum = this.yaquinaDatum;
-                    // Hours since 00:00 UT on January 1 of the start year, so the phase runs on
-                    // across New Year. For example, Feb 1 at 05:00 gives (32−1)×24+5 = 749.
-                    int num2 = (int)(time3 - new DateTime(time.Year, 1, 1)).TotalHours;
+                    // This is an index into the per-year lists of eqArgs and nodeFacts, counted from
+                    // the file's starting year, for the UT year of this hour. The hours past the last
+                    // covered year (to 08:00 UT when the range ends on its final day) keep its column.
+                    int index = Math.Min(time3.Year - this.startingYear, this.numYears - 1);
+                    // Hours since 00:00 UT on January 1 of that column's year. For example, Feb 1 at
+                    // 05:00 gives (32−1)×24+5 = 749.
+                    int num2 = (int)(time3 - new DateTime(this.startingYear + index, 1, 1)).TotalHours;
                     for (int i = 0; i < this.numCons; i++)
                     {
                         // Height = datum + sum over constituents of scale × node factor ×
                         // cos(speed × hours + equilibrium arg − offset), with angles in degrees
-                        // converted to radians by 2π/360. Node factor and equilibrium arg are both
-                        // taken for the start year only, even when the range runs into the next
-                        // year.
+                        // converted to radians by 2π/360.
                         yaquinaDatum += ((float)this.yaquinaHarmScale[i]) * ((float)((ArrayList)this.nodeFacts[i])[index]) * ((float)Math.Cos((6.2831853071795862 * ((((float)this.harmonicSpeed[i]) * num2) + (((float)((ArrayList)this.eqArgs[i])[index]) - ((float)this.yaquinaHarmOffset[i])))) / 360.0));
                     }
                     // Each row is local date, local hour and height, separated by tabs. The CSV

@@ -157,9 +157,9 @@ namespace YTide.Tests
             string[][] fromNew = this.Predict(new DateTime(2022, 1, 1), new DateTime(2022, 1, 2))
                 .Where(row => row[0] == newYearsDay).ToArray();
             Assert.Equal(24, fromOld.Length);
-            Assert.Equal(Hours(fromNew, 24), Hours(fromOld, 24));
-            for (int i = 0; i < 24; i++)
-                Assert.InRange(Height(fromOld[i]) - Height(fromNew[i]), -0.3f, 0.3f);
+            Assert.Equal(fromNew, fromOld);
+            // The final day runs on past the last covered year on the UT clock.
+            Assert.Equal(25, this.Predict(new DateTime(2039, 12, 31), new DateTime(2040, 1, 1)).Length);
         }
 
         [Fact]
