@@ -83,156 +83,139 @@ namespace YTide
         }
 
         /// <summary>
-        /// Reads the file as a state machine keyed by the section name in str2, in this order:
+        /// Reads the file as a state machine keyed by the name of the section being read, in order:
         /// constituent count, names and speeds, starting year, equilibrium-year count, equilibrium
         /// args, node-year count, node factors, station constants. Lines starting with '#' are
-        /// skipped, and an empty line throws because str[0] is read.
+        /// skipped, and an empty line throws because line[0] is read.
         /// </summary>
         private void LoadHarmonics(string fileName)
         {
             StreamReader reader = new StreamReader(fileName);
-            string str = "";
-            string str2 = "";
-            int num = 0;
-            int num2 = 0;
-            while ((str = reader.ReadLine()) != null)
+            string line = "";
+            string section = "";
+            int constituent = 0;
+            int valuesRead = 0;
+            while ((line = reader.ReadLine()) != null)
             {
                 // Comment lines are skipped only at the top of each state; lines read directly
                 // inside a case are not checked for '#'.
-                if (str[0] != '#') //process lines only if they aren't comments
+                if (line[0] != '#') //process lines only if they aren't comments
                 {
                     #region //begin harmonics load
-                    string[] words;
-                    Regex line;
-                    string[] wordline;
-                    Regex regex3;
-                    string[] strArray5;
-                    ArrayList list;
-                    Regex regex4;
-                    string[] strArray6;
-                    ArrayList list2;
-                    string[] strArray8;
-                    Regex regex6;
-                    string[] strArray9;
-                    switch (str2)
+                    switch (section)
                     {
                         case "":
                         {
-                            words = str.Split(new char[] { ' ' });
+                            string[] words = line.Split(new char[] { ' ' });
                             this.numCons = Convert.ToInt32(words[0]);
-                            str2 = "constituent speeds";
+                            section = "constituent speeds";
                             this.harmonicName = new ArrayList(this.numCons);
                             this.harmonicSpeed = new ArrayList(this.numCons);
                             continue;
                         }
                         case "constituent speeds":
                         {
-                            line = new Regex("[\\s]+");
-                            wordline = line.Split(str);
-                            this.harmonicName.Add(wordline[0]);
-                            this.harmonicSpeed.Add(Convert.ToSingle(wordline[1]));
-                            if (num < (this.numCons - 1))
+                            string[] fields = new Regex("[\\s]+").Split(line);
+                            this.harmonicName.Add(fields[0]);
+                            this.harmonicSpeed.Add(Convert.ToSingle(fields[1]));
+                            if (constituent < (this.numCons - 1))
                             {
-                                num++;
+                                constituent++;
                                 continue;
                             }
-                            num = 0;
-                            str2 = "starting year";
+                            constituent = 0;
+                            section = "starting year";
                             continue;
                         }
                         case "starting year":
                         {
-                            this.startingYear = Convert.ToInt32(str);
-                            str2 = "equilibrium years";
+                            this.startingYear = Convert.ToInt32(line);
+                            section = "equilibrium years";
                             continue;
                         }
                         case "equilibrium years":
                         {
-                            this.numEqYears = Convert.ToInt32(str);
-                            str2 = "equilibrium args";
+                            this.numEqYears = Convert.ToInt32(line);
+                            section = "equilibrium args";
                             this.eqArgs = new ArrayList(this.numCons);
                             continue;
                         }
                         case "equilibrium args":
                         {
-                            if (num < this.numCons)
+                            if (constituent < this.numCons)
                             {
-                                list = new ArrayList(this.numEqYears);
-                                this.eqArgs.Add(list);
-                                // num2 == 0 marks the start of a constituent's block. The current
+                                this.eqArgs.Add(new ArrayList(this.numEqYears));
+                                // valuesRead == 0 marks the start of a constituent's block. The current
                                 // line, the one that triggered this case, is skipped and values
                                 // start on the next line. A block may span several lines and is
                                 // read until numEqYears values are collected, with empty split
                                 // pieces from leading or trailing spaces ignored.
-                                if (num2 == 0)
-                                    str = reader.ReadLine();
-                                while (num2 < this.numEqYears)
+                                if (valuesRead == 0)
+                                    line = reader.ReadLine();
+                                while (valuesRead < this.numEqYears)
                                 {
-                                    regex4 = new Regex("[\\s]+");
-                                    strArray6 = regex4.Split(str);
-                                    foreach (string str3 in strArray6)
+                                    string[] fields = new Regex("[\\s]+").Split(line);
+                                    foreach (string field in fields)
                                     {
-                                        if (str3 != "")
+                                        if (field != "")
                                         {
-                                            ((ArrayList)this.eqArgs[num]).Add(Convert.ToSingle(str3));
-                                            num2++;
+                                            ((ArrayList)this.eqArgs[constituent]).Add(Convert.ToSingle(field));
+                                            valuesRead++;
                                         }
                                     }
-                                    if (num2 < this.numEqYears)
-                                        str = reader.ReadLine();
+                                    if (valuesRead < this.numEqYears)
+                                        line = reader.ReadLine();
                                 }
-                                num2 = 0;
-                                num++;
+                                valuesRead = 0;
+                                constituent++;
                             }
-                            if (num < this.numCons)
+                            if (constituent < this.numCons)
                                 continue;
                             // After the last constituent's values, one more line is consumed
                             // before the node-years count is read.
-                            str = reader.ReadLine();
-                            str2 = "node years";
-                            num = num2 = 0;
+                            line = reader.ReadLine();
+                            section = "node years";
+                            constituent = valuesRead = 0;
                             continue;
                         }
                         case "node years":
                         {
-                            this.numNodeYears = Convert.ToInt32(str);
-                            str2 = "node factors";
+                            this.numNodeYears = Convert.ToInt32(line);
+                            section = "node factors";
                             this.nodeFacts = new ArrayList(this.numCons);
                             continue;
                         }
                         case "node factors":
                         {
-                            if (num < this.numCons)
+                            if (constituent < this.numCons)
                             {
-                                list2 = new ArrayList(this.numNodeYears);
-                                this.nodeFacts.Add(list2);
-                                if (num2 == 0)
-                                    str = reader.ReadLine();
-                                while (num2 < this.numNodeYears)
+                                this.nodeFacts.Add(new ArrayList(this.numNodeYears));
+                                if (valuesRead == 0)
+                                    line = reader.ReadLine();
+                                while (valuesRead < this.numNodeYears)
                                 {
-                                    regex3 = new Regex("[\\s]+");
-                                    strArray5 = regex3.Split(str);
-                                    foreach (string str4 in strArray5)
+                                    string[] fields = new Regex("[\\s]+").Split(line);
+                                    foreach (string field in fields)
                                     {
-                                        if (str4 != "")
+                                        if (field != "")
                                         {
-                                            ((ArrayList)this.nodeFacts[num]).Add(Convert.ToSingle(str4));
-                                            num2++;
+                                            ((ArrayList)this.nodeFacts[constituent]).Add(Convert.ToSingle(field));
+                                            valuesRead++;
                                         }
                                     }
-                                    if (num2 < this.numNodeYears)
-                                        str = reader.ReadLine();
+                                    if (valuesRead < this.numNodeYears)
+                                        line = reader.ReadLine();
                                 }
-                                num2 = 0;
-                                num++;
+                                valuesRead = 0;
+                                constituent++;
                             }
-                            if (num < this.numCons)
+                            if (constituent < this.numCons)
                                 continue;
                             // After the last constituent's node factors, one more line is consumed
                             // before the station section.
-                            str = reader.ReadLine();
-                            str2 = "harmonic constants";
-                            num = num2 = 0;
+                            line = reader.ReadLine();
+                            section = "harmonic constants";
+                            constituent = valuesRead = 0;
                             continue;
                         }
                         case "harmonic constants":
@@ -241,27 +224,25 @@ namespace YTide
                             this.yaquinaHarmOffset = new ArrayList(this.numCons);
                             // Scans for the one station name shown. If it is absent, ReadLine
                             // returns null and this loop never ends.
-                            while (str != "Southbeach, Yaquina Bay and River, Oregon")
+                            while (line != "Southbeach, Yaquina Bay and River, Oregon")
                             {
-                                str = reader.ReadLine();
+                                line = reader.ReadLine();
                             }
                             // The datum is on the second line after the station name. Each of the
                             // following numCons lines gives the amplitude (field 1) and phase
                             // offset (field 2) in constituent order.
-                            str = reader.ReadLine();
-                            str = reader.ReadLine();
-                            strArray8 = str.Split();
-                            this.yaquinaDatum = Convert.ToSingle(strArray8[0]);
-                            str = reader.ReadLine();
-                            for (num = 0; num < this.numCons; num++)
+                            line = reader.ReadLine();
+                            line = reader.ReadLine();
+                            this.yaquinaDatum = Convert.ToSingle(line.Split()[0]);
+                            line = reader.ReadLine();
+                            for (constituent = 0; constituent < this.numCons; constituent++)
                             {
-                                regex6 = new Regex("[\\s]+");
-                                strArray9 = regex6.Split(str);
-                                this.yaquinaHarmScale.Add(Convert.ToSingle(strArray9[1]));
-                                this.yaquinaHarmOffset.Add(Convert.ToSingle(strArray9[2]));
-                                str = reader.ReadLine();
+                                string[] fields = new Regex("[\\s]+").Split(line);
+                                this.yaquinaHarmScale.Add(Convert.ToSingle(fields[1]));
+                                this.yaquinaHarmOffset.Add(Convert.ToSingle(fields[2]));
+                                line = reader.ReadLine();
                             }
-                            str2 = "end";
+                            section = "end";
                             continue;
                         }
                         default:
