@@ -73,7 +73,7 @@ namespace YTide
                 // of the final day.
                 if ((this.startingYear + this.numYears) <= this.monthCalendarStart.MaxDate.Year)
                 {
-                    this.monthCalendarStart.MaxDate = new DateTime((this.startingYear + this.numYears) - 1, 12, 0x1f);
+                    this.monthCalendarStart.MaxDate = new DateTime((this.startingYear + this.numYears) - 1, 12, 31);
                     this.monthCalendarEnd.MaxDate = new DateTime(this.startingYear + this.numYears, 1, 1);
                 }
                 // Years are listed newest first, within the calendar bounds just set.
@@ -263,14 +263,12 @@ namespace YTide
         /// </summary>
         private DateTime ToUT(DateTime t)
         {
-            DateTime time;
-            DateTime time2 = this.FindFirstSun(t.Year);
-            DateTime time3 = this.FindLastSun(t.Year);
-            if ((time2 < t) && (t <= time3))
-                time = t.AddHours(7.0);
+            DateTime daylightStart = this.FindDaylightStart(t.Year);
+            DateTime daylightEnd = this.FindDaylightEnd(t.Year);
+            if ((daylightStart < t) && (t <= daylightEnd))
+                return t.AddHours(7.0);
             else
-                time = t.AddHours(8.0);
-            return time;
+                return t.AddHours(8.0);
         }
 
         /// <summary>
@@ -280,36 +278,34 @@ namespace YTide
         /// </summary>
         private DateTime ToPT(DateTime t)
         {
-            DateTime time;
-            DateTime time2 = this.FindFirstSun(t.Year).AddHours(8.0);
-            DateTime time3 = this.FindLastSun(t.Year).AddHours(7.0);
-            if ((time2 <= t) && (t < time3))
-                time = t.AddHours(-7.0);
+            DateTime daylightStart = this.FindDaylightStart(t.Year).AddHours(8.0);
+            DateTime daylightEnd = this.FindDaylightEnd(t.Year).AddHours(7.0);
+            if ((daylightStart <= t) && (t < daylightEnd))
+                return t.AddHours(-7.0);
             else
-                time = t.AddHours(-8.0);
-            return time;
+                return t.AddHours(-8.0);
         }
 
-        private DateTime FindFirstSun(int year)
+        private DateTime FindDaylightStart(int year)
         {
-            DateTime time = (year < 2007) ? new DateTime(year, 4, 1) : new DateTime(year, 3, 8);
-            // The time is set to 02:00, the changeover hour, and then stepped forward day by day
+            DateTime day = (year < 2007) ? new DateTime(year, 4, 1) : new DateTime(year, 3, 8);
+            // The day is set to 02:00, the changeover hour, and then stepped forward day by day
             // to the first Sunday on or after March 8 (April 1 before 2007).
-            for (time = time.AddHours((double)(2 - time.Hour)); time.DayOfWeek != DayOfWeek.Sunday; time = time.AddDays(1.0))
+            for (day = day.AddHours(2 - day.Hour); day.DayOfWeek != DayOfWeek.Sunday; day = day.AddDays(1.0))
             {
             }
-            return time;
+            return day;
         }
 
-        private DateTime FindLastSun(int year)
+        private DateTime FindDaylightEnd(int year)
         {
-            DateTime time = (year < 2007) ? new DateTime(year, 10, 0x1f) : new DateTime(year, 11, 7);
-            // The time is set to 02:00 and then stepped back day by day from November 7 (October 31
+            DateTime day = (year < 2007) ? new DateTime(year, 10, 31) : new DateTime(year, 11, 7);
+            // The day is set to 02:00 and then stepped back day by day from November 7 (October 31
             // before 2007) to the last Sunday on or before it.
-            for (time = time.AddHours((double)(2 - time.Hour)); time.DayOfWeek != DayOfWeek.Sunday; time = time.AddDays(-1.0))
+            for (day = day.AddHours(2 - day.Hour); day.DayOfWeek != DayOfWeek.Sunday; day = day.AddDays(-1.0))
             {
             }
-            return time;
+            return day;
         }
 
         protected override void Dispose(bool disposing)
