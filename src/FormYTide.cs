@@ -539,32 +539,32 @@ namespace YTide
         {
             if (this.dataFileFound)
             {
-                DateTime time = this.ToUT(this.monthCalendarStart.SelectionStart);
-                DateTime time2 = this.ToUT(this.monthCalendarEnd.SelectionStart);
+                DateTime start = this.ToUT(this.monthCalendarStart.SelectionStart);
+                DateTime end = this.ToUT(this.monthCalendarEnd.SelectionStart);
                 if (this.checkBoxDisplayHeaders.Checked)
                     this.textBoxOutput.Text = this.textBoxOutput.Text + "Date\tHour\tTide Height\r\n";
-                DateTime time3 = time;
-                while (time3 <= time2)
+                DateTime hour = start;
+                while (hour <= end)
                 {
-                    float yaquinaDatum = this.yaquinaDatum;
+                    float height = this.yaquinaDatum;
                     // This is an index into the per-year lists of eqArgs and nodeFacts, counted from
                     // the file's starting year, for the UT year of this hour. The hours past the last
                     // covered year (to 08:00 UT when the range ends on its final day) keep its column.
-                    int index = Math.Min(time3.Year - this.startingYear, this.numYears - 1);
+                    int index = Math.Min(hour.Year - this.startingYear, this.numYears - 1);
                     // Hours since 00:00 UT on January 1 of that column's year. For example, Feb 1 at
                     // 05:00 gives (32−1)×24+5 = 749.
-                    int num2 = (int)(time3 - new DateTime(this.startingYear + index, 1, 1)).TotalHours;
+                    int hoursIntoYear = (int)(hour - new DateTime(this.startingYear + index, 1, 1)).TotalHours;
                     for (int i = 0; i < this.numCons; i++)
                     {
                         // Height = datum + sum over constituents of scale × node factor ×
                         // cos(speed × hours + equilibrium arg − offset), with angles in degrees
                         // converted to radians by 2π/360.
-                        yaquinaDatum += ((float)this.yaquinaHarmScale[i]) * ((float)((ArrayList)this.nodeFacts[i])[index]) * ((float)Math.Cos((6.2831853071795862 * ((((float)this.harmonicSpeed[i]) * num2) + (((float)((ArrayList)this.eqArgs[i])[index]) - ((float)this.yaquinaHarmOffset[i])))) / 360.0));
+                        height += ((float)this.yaquinaHarmScale[i]) * ((float)((ArrayList)this.nodeFacts[i])[index]) * ((float)Math.Cos((2 * Math.PI * ((((float)this.harmonicSpeed[i]) * hoursIntoYear) + (((float)((ArrayList)this.eqArgs[i])[index]) - ((float)this.yaquinaHarmOffset[i])))) / 360.0));
                     }
                     // Each row is local date, local hour and height, separated by tabs. The CSV
                     // writer depends on tabs being the only separators.
-                    this.textBoxOutput.Text = this.textBoxOutput.Text + this.ToPT(time3).ToShortDateString() + "\t" + this.ToPT(time3).Hour + "\t" + yaquinaDatum + "\r\n";
-                    time3 = time3.AddHours(1.0);
+                    this.textBoxOutput.Text = this.textBoxOutput.Text + this.ToPT(hour).ToShortDateString() + "\t" + this.ToPT(hour).Hour + "\t" + height + "\r\n";
+                    hour = hour.AddHours(1.0);
                 }
             }
         }
@@ -599,11 +599,11 @@ namespace YTide
 
         private void listBoxYear_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int num = Convert.ToInt32(this.listBoxYear.SelectedItem);
+            int year = Convert.ToInt32(this.listBoxYear.SelectedItem);
             // Keeps month and day when the year changes, clamping the day. For example, Feb 29
             // becomes Feb 28 in a non-leap year.
-            this.monthCalendarStart.SelectionStart = new DateTime(num, this.monthCalendarStart.SelectionStart.Month, Math.Min(this.monthCalendarStart.SelectionStart.Day, DateTime.DaysInMonth(num, this.monthCalendarStart.SelectionStart.Month)));
-            this.monthCalendarEnd.SelectionStart = new DateTime(num, this.monthCalendarEnd.SelectionStart.Month, Math.Min(this.monthCalendarEnd.SelectionStart.Day, DateTime.DaysInMonth(num, this.monthCalendarEnd.SelectionStart.Month)));
+            this.monthCalendarStart.SelectionStart = new DateTime(year, this.monthCalendarStart.SelectionStart.Month, Math.Min(this.monthCalendarStart.SelectionStart.Day, DateTime.DaysInMonth(year, this.monthCalendarStart.SelectionStart.Month)));
+            this.monthCalendarEnd.SelectionStart = new DateTime(year, this.monthCalendarEnd.SelectionStart.Month, Math.Min(this.monthCalendarEnd.SelectionStart.Day, DateTime.DaysInMonth(year, this.monthCalendarEnd.SelectionStart.Month)));
         }
     }
 }
